@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace GroupTalk
+{
+    public partial class App : Application
+    {
+    }
+}
