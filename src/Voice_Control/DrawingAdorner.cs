@@ -25,9 +25,9 @@ namespace GroupTalk.UserControls
                     LinearGradientBrush linearGradientBrush = new LinearGradientBrush();
                     linearGradientBrush.StartPoint = new Point(0, .5);
                     linearGradientBrush.EndPoint = new Point(1, 0.5);
-                    linearGradientBrush.GradientStops.Add(new GradientStop(Colors.Green, 0));
+                    linearGradientBrush.GradientStops.Add(new GradientStop(volumeControl.MinColor, 0));
                     linearGradientBrush.GradientStops.Add(new GradientStop(Colors.Yellow, 0.75));
-                    linearGradientBrush.GradientStops.Add(new GradientStop(Colors.Red, 1));
+                    linearGradientBrush.GradientStops.Add(new GradientStop(volumeControl.MaxColor, 1));
                     linearGradientBrush.Opacity = 0.75;
 
                     double value = volumeControl.ActualWidth * volumeControl.Value / volumeControl.Maximum;
