@@ -115,7 +115,8 @@ namespace GroupTalk.UserControls
 
         private void this_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            da.InvalidateVisual();
+            if (da != null)
+                da.InvalidateVisual();
         }
 
         #endregion
