@@ -17,7 +17,7 @@ namespace GroupTalk.UserControls
             Both
         };
       
-        #region ALL YOUR CODE
+        #region Fields
 
         int measureCounter = 0;
         double runningTotal = 0;
