@@ -45,7 +45,7 @@ namespace GroupTalk
         private void SetNextValue()
         {
             Random r = new Random();
-            double result = (double)volume1.Maximum * r.NextDouble();
+            double result = volume1.Maximum * r.NextDouble();
             volume1.ProcessMeasurement(result);
         }
     }
